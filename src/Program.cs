@@ -16,8 +16,8 @@ namespace КлассификацияИзображенийПродуктов
         private static readonly string путьКМеткам = "Models/labels.txt";
 
         /// <summary>
-        /// Must equal the ONNX model's input node name. The resize and pixel-extraction steps also
-        /// write into this same column, so the name links all three pipeline stages.
+        /// Must equal the ONNX model's input node name. The load, resize and pixel-extraction steps also
+        /// write into this same column, so the name links all four pipeline stages.
         /// </summary>
         private static readonly string[] inputColumnNames = { "input_1" };
         /// <summary>
@@ -70,7 +70,8 @@ namespace КлассификацияИзображенийПродуктов
 
                 // Определение пайплайна
                 var пайплайн = mlContext.Transforms
-                    .ResizeImages("input_1", 224, 224, "ПутьКИзображению", Microsoft.ML.Transforms.Image.ImageResizingEstimator.ResizingKind.IsoCrop, Microsoft.ML.Transforms.Image.ImageResizingEstimator.Anchor.Center)
+                    .LoadImages("input_1", null, "ПутьКИзображению")
+                    .Append(mlContext.Transforms.ResizeImages("input_1", 224, 224, "input_1", Microsoft.ML.Transforms.Image.ImageResizingEstimator.ResizingKind.IsoCrop, Microsoft.ML.Transforms.Image.ImageResizingEstimator.Anchor.Center))
                     .Append(mlContext.Transforms.ExtractPixels("input_1", colorsToExtract: Microsoft.ML.Transforms.Image.ImagePixelExtractingEstimator.ColorBits.Rgb, interleavePixelColors: false, offsetImage: 0f, scaleImage: 1f, orderOfExtraction: Microsoft.ML.Transforms.Image.ImagePixelExtractingEstimator.ColorsOrder.ARGB, outputAsFloatArray: true))
                     .Append(mlContext.Transforms.ApplyOnnxModel(outputColumnNames: outputColumnNames,
                                                                 inputColumnNames: inputColumnNames,
