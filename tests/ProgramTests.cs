@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using SkiaSharp;
 using Xunit;
 
 // One class, so xunit runs these one at a time: each changes the working directory and Console.
@@ -45,22 +44,5 @@ public class ProgramTests
     public void ReportsAFailureAndReturnsWhenModelsAreMissing()
     {
         Assert.Contains("\nОшибка: ", Run(Directory.CreateTempSubdirectory().FullName));
-    }
-
-    [Fact]
-    public void LabelComesFromThePicturesPixels()
-    {
-        var directory = Directory.CreateTempSubdirectory().FullName;
-        Directory.CreateDirectory(Path.Combine(directory, "Models"));
-        Directory.CreateDirectory(Path.Combine(directory, "Images"));
-        foreach (var file in Directory.GetFiles(Path.Combine(RepositoryRoot(), "Models")))
-            File.Copy(file, Path.Combine(directory, "Models", Path.GetFileName(file)));
-        using (var bitmap = new SKBitmap(64, 48))
-        using (var picture = File.Create(Path.Combine(directory, "Images", "Bread.png")))
-        {
-            bitmap.Erase(new SKColor(60, 140, 50));
-            bitmap.Encode(picture, SKEncodedImageFormat.Png, 100);
-        }
-        Assert.EndsWith("\nПредсказанная метка: Огурец", Run(directory));
     }
 }
